@@ -377,7 +377,7 @@ internal partial class Module
          }
       }
 
-      MOG_Dll_Global.AssetController = new MOG_ControllerAsset(MOG_Dll_Global.Base);
+      MOG_Dll_Global.AssetController = new MOG_ControllerAsset(MOG_Dll_Global.Base, MOG_Dll_Global.SourceFilename, MOG_Dll_Global.TargetFilename);
    
       OutStr = "Made new controller for " + AssetName;
       OutStr.PadLeft(indent);
