@@ -16,6 +16,7 @@ public unsafe class ModuleTests : MOG_ServerTest
       MOG_ClientNetwork network = MOG_Dll_Global.Base.GetCommandManager().GetClientNetwork();
       network.SendCommand(new MOG_Command(MOG_COMMAND.DISCONNECT, "", ""));
       Until(() => !network.Connected(), mogProcess);
+      Assert.False(network.Connected());
       Assert.True(mogConnect());
       mogClose();
       Assert.Equal("DISCONNECT||", NextCommand());
