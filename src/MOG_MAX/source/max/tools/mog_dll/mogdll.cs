@@ -25,31 +25,31 @@ internal partial class Module
    //---[ Extern functions ]------------------------------
    [DllImport("impl")]
    [System.Security.SuppressUnmanagedCodeSecurity]
-   public static extern unsafe void* malloc(System.UInt32 p0);
+   public static extern unsafe void* malloc(System.UInt32 size);
 
    [DllImport("impl")]
    [System.Security.SuppressUnmanagedCodeSecurity]
-   public static extern void mogCallbackCommandEvent(Int32 p0);
+   public static extern void mogCallbackCommandEvent(Int32 command);
    [DllImport("impl")]
    [System.Security.SuppressUnmanagedCodeSecurity]
    [return:MarshalAs(UnmanagedType.U1)]
-   public static extern bool mogCallbackCommandProcess(Int32 p0);
+   public static extern bool mogCallbackCommandProcess(Int32 command);
    [DllImport("impl")]
    [System.Security.SuppressUnmanagedCodeSecurity]
-   public static extern unsafe Int32 mogCallbackDialogInit(sbyte* p0, sbyte* p1, sbyte* p2);
+   public static extern unsafe Int32 mogCallbackDialogInit(sbyte* title, sbyte* message, sbyte* button);
    [DllImport("impl")]
    [System.Security.SuppressUnmanagedCodeSecurity]
-   public static extern unsafe void mogCallbackDialogUpdate(Int32 p0, Int32 p1, sbyte* p2);
+   public static extern unsafe void mogCallbackDialogUpdate(Int32 id, Int32 percent, sbyte* description);
    [DllImport("impl")]
    [System.Security.SuppressUnmanagedCodeSecurity]
    [return:MarshalAs(UnmanagedType.U1)]
-   public static extern bool mogCallbackDialogProcess(Int32 p0);
+   public static extern bool mogCallbackDialogProcess(Int32 id);
    [DllImport("impl")]
    [System.Security.SuppressUnmanagedCodeSecurity]
-   public static extern Int32 mogCallbackModalDialogProcess(Int32 p0);
+   public static extern Int32 mogCallbackModalDialogProcess(Int32 id);
    [DllImport("impl")]
    [System.Security.SuppressUnmanagedCodeSecurity]
-   public static extern void mogCallbackDialogKill(Int32 p0);
+   public static extern void mogCallbackDialogKill(Int32 id);
    [DllImport("impl")]
    [System.Security.SuppressUnmanagedCodeSecurity]
    public static extern unsafe Int32 o(void* p0, System.UInt32 p1, void* p2);
