@@ -216,7 +216,6 @@ internal partial class Module
 
    public static void mogInitCallbacks()
    {
-      MOG_Dll_Global global = new MOG_Dll_Global();
       MOG_Dll_Global.Callbacks = new MOG_Callbacks();
       MOG_Dll_Global.CallbackDummy = new MOG_Dll_CallbackMethods();
 
@@ -233,7 +232,6 @@ internal partial class Module
 
    public static void mogProcess()
    {
-      MOG_Dll_Global global = new MOG_Dll_Global();
       if (MOG_Dll_Global.Base != null)
       {
          MOG_Dll_Global.Base.Process();
@@ -244,7 +242,6 @@ internal partial class Module
    public static bool mogConnect()
    {
       bool connected = false;
-      MOG_Dll_Global global = new MOG_Dll_Global();
 
       if (MOG_Dll_Global.Base != null)
       {
@@ -272,8 +269,6 @@ internal partial class Module
          MOG_REPORT.SetMode(MOG_REPORT_MODE_TYPE.SILENT);
       }
       
-      MOG_Dll_Global global = new MOG_Dll_Global();
-
       //always clean base before you start.
       if (MOG_Dll_Global.Base != null)
       {
@@ -301,7 +296,6 @@ internal partial class Module
       if (connected)
       {
          mogInitCallbacks();
-         global = new MOG_Dll_Global();
          if (MOG_Dll_Global.Base != null)
          {
             MOG_Dll_Global.Base.Process();
@@ -321,8 +315,6 @@ internal partial class Module
       indent += indentSize;
       osStr.PadLeft(indent);
       MOG_REPORT.ReportLog(osStr);
-
-      MOG_Dll_Global global = new MOG_Dll_Global();
 
       MOG_Dll_Global.SourceFilename = null;
       MOG_Dll_Global.TargetFilename = null;
@@ -353,8 +345,6 @@ internal partial class Module
       indent += indentSize;
       osStr.PadLeft(indent);
       MOG_REPORT.ReportLog(osStr);
-
-      MOG_Dll_Global global = new MOG_Dll_Global();
 
       if (MOG_Dll_Global.AssetController != null)
       {
@@ -396,7 +386,6 @@ internal partial class Module
       indent += indentSize;
       osStr.PadLeft(indent);
       MOG_REPORT.ReportLog(osStr);
-      MOG_Dll_Global global = new MOG_Dll_Global();
 
       success = true;
       if (MOG_Dll_Global.AssetController != null)
@@ -421,7 +410,6 @@ internal partial class Module
       osStr.PadLeft(indent);
       MOG_REPORT.ReportLog(osStr);
 
-      MOG_Dll_Global global = new MOG_Dll_Global();
       if (MOG_Dll_Global.AssetController != null)
       {
          return MOG_Dll_Global.AssetController.Bless(new String(Comment), bOnlyUseMySlaves);
@@ -439,7 +427,6 @@ internal partial class Module
       osStr.PadLeft(indent);
       MOG_REPORT.ReportLog(osStr);
 
-      MOG_Dll_Global global = new MOG_Dll_Global();
       if (MOG_Dll_Global.AssetController == null) return false;
 
       Section = new String(inSection);
